@@ -133,7 +133,7 @@ public class FacebookShare : MonoBehaviour
     {
         isUploading = true;
 
-        // The upload runs once per scene instance. Later shares reuse id and imageUrl.
+        // The upload runs once per scene instance. Later shares reuse id, imageUrl and the bytes.
         if (!isUploaded)
         {
             foreach (GameObject obj in ObjsToHide)
@@ -189,7 +189,6 @@ public class FacebookShare : MonoBehaviour
 
         Send();
 
-        LoadMainImage.bytesImage = null;
         Resources.UnloadUnusedAssets();
 
         isUploading = false;

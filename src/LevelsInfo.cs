@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LevelsInfo
+{
+    public static void LoadLevel(int level)
+    {
+        Application.LoadLevel(level);
+    }
+}
