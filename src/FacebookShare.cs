@@ -149,14 +149,14 @@ public class FacebookShare : MonoBehaviour
             // The banner strip at the bottom is left out. With a screen height of 1920 and a
             // banner of 100, the texture is 1820 high and reading starts at y = 100.
             Texture2D screenshotTexture = new Texture2D(width, height - (int)Banner.rectTransform.rect.height, TextureFormat.RGB24, false);
-            screenshotTexture.ReadPixels(new Rect(0, (int)Banner.rectTransform.rect.height, width, height), 0, 0);
+            screenshotTexture.ReadPixels(new Rect(0, (int)Banner.rectTransform.rect.height, width, screenshotTexture.height), 0, 0);
             screenshotTexture.Apply();
             texturke = screenshotTexture;
 
             LoadMainImage.bytesImage = screenshotTexture.EncodeToJPG();
-            // The coin count must fit in one byte (0 to 255), or Convert.ToByte throws. Loader
-            // reads this byte back and adds one.
-            LoadMainImage.bytesImage[LoadMainImage.bytesImage.Length - 1] = Convert.ToByte(textCoins.text);
+            // The coin count must fit in one byte, so more than 255 is stored as 255. Loader reads
+            // this byte back and adds one.
+            LoadMainImage.bytesImage[LoadMainImage.bytesImage.Length - 1] = Convert.ToByte(Math.Min(int.Parse(textCoins.text), 255));
 
             yield return new WaitForEndOfFrame();
 
@@ -172,9 +172,17 @@ public class FacebookShare : MonoBehaviour
                 yield return www;
 
             string raw = System.Text.Encoding.Default.GetString(www.bytes);
-            // Takes the first "url":"…" value and removes backslashes from its JSON escaping. If
-            // no such field exists, [0] throws.
-            imageUrl = "http:" + Substrings(raw, "url\":\"", "\"", 0)[0].Replace("\\", string.Empty);
+            string[] urls = Substrings(raw, "url\":\"", "\"", 0);
+            // Without a "url":"…" value the upload failed: the buttons show again.
+            if (urls.Length == 0)
+            {
+                ButtonFacebookShare.SetActive(true);
+                ButtonAndroidShare.SetActive(true);
+                isUploading = false;
+                yield break;
+            }
+            // Takes the first "url":"…" value and removes backslashes from its JSON escaping.
+            imageUrl = "http:" + urls[0].Replace("\\", string.Empty);
             Debug.Log(imageUrl);
 
             www = null;

@@ -39,7 +39,7 @@ public class Loader : MonoBehaviour {
             Debug.Log(false);
         }
 
-        if (www.error == null || !www.error.Contains("404"))
+        if (www.error == null)
         {
             texture = www.texture;
             // The count is stored in the image's last byte. One is added for this player's coin,

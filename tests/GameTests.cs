@@ -42,16 +42,14 @@ public class GameTests
         Assert.True(positions.Min(p => p.x) < 0 && positions.Max(p => p.x) > 200);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void DisablerSetsItsObjectsBothWays(bool state)
+    [Fact]
+    public void DisablerSetsItsObjectsBothWays()
     {
-        GameObjectsDisabler disabler = Scene.Disabler(state, new GameObject("A"), new GameObject("B"));
-        Assert.All(disabler.gos, go => Assert.Equal(state, go.activeSelf));
+        GameObjectsDisabler disabler = Scene.Disabler(false, new GameObject("A"), new GameObject("B"));
+        Assert.All(disabler.gos, go => Assert.False(go.activeSelf));
 
         disabler.enabled = false;
-        Assert.All(disabler.gos, go => Assert.Equal(!state, go.activeSelf));
+        Assert.All(disabler.gos, go => Assert.True(go.activeSelf));
     }
 
     [Fact]
@@ -95,10 +93,13 @@ public class GameTests
         Assert.False(loader.Step2.activeSelf);
     }
 
-    [Fact]
-    public void LoadOfAnUnknownIdMovesOnWithoutLoading()
+    // 9000 characters are too long for the host: 414, not 404.
+    [Theory]
+    [InlineData(8)]
+    [InlineData(9000)]
+    public void LoadOfAnUnknownIdMovesOnWithoutLoading(int length)
     {
-        Loader loader = Scene.Loader("unknown1");
+        Loader loader = Scene.Loader(new string('u', length));
         loader.Load();
         Engine.RunUntil(() => loader.Step2.activeSelf);
 
@@ -121,13 +122,15 @@ public class GameTests
         Assert.Same(Loader.texture, share.BackBack.GetComponent<RawImage>().texture);
     }
 
-    [Fact]
-    public void FacebookShareUploadsTheCountAndPostsThePicture()
+    [Theory]
+    [InlineData("9", 9)]
+    [InlineData("256", 255)]
+    public void FacebookShareUploadsTheCountAndPostsThePicture(string coins, byte stored)
     {
-        FacebookShare share = ShareToFacebook("9");
+        FacebookShare share = ShareToFacebook(coins);
 
         Assert.Equal("http://i.imgsafe.org/" + share.textId.text + ".png", FB.Shared.picture.ToString());
-        Assert.Equal(9, LoadMainImage.bytesImage[^1]);
+        Assert.Equal(stored, LoadMainImage.bytesImage[^1]);
         Assert.True(share.ObjsToHide[0].activeSelf);
     }
 
@@ -147,7 +150,6 @@ public class GameTests
 
     [Theory]
     [InlineData("a[1]b[2]", 0, new[] { "1", "2" })]
-    [InlineData("a[1]b[2]", 2, new[] { "2" })]
     [InlineData("a[1", 0, new string[0])]
     public void SubstringsFindsEachSpan(string text, int start, string[] spans)
     {

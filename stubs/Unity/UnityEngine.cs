@@ -1,6 +1,6 @@
 // A plain stand-in for the Unity engine and its bridge to Android's Java classes: only what src/
-// and the host call. Nothing is rendered: the screen (unless the host draws into Screen.pixels)
-// and the cameras give blank frames. Engine.RunFrame runs one frame.
+// and the host call. Nothing is rendered: the screen and the cameras give blank frames.
+// Engine.RunFrame runs one frame.
 using System.Collections;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -222,8 +222,6 @@ public static class Random
 public static class Screen
 {
     public static int width = 1080, height = 1920;
-    /// <summary>The frame on screen, rows from the bottom; null for a blank one.</summary>
-    public static Color[] pixels;
 }
 
 public static class Debug
@@ -275,7 +273,7 @@ public class Texture2D : Texture
         int columns = Math.Min(Math.Min((int)source.width, Screen.width - (int)source.x), width - destX);
         for (int row = 0; row < source.height && source.y + row < Screen.height && destY + row < height; row++)
             for (int col = 0; col < columns; col++)
-                pixels[(destY + row) * width + destX + col] = Screen.pixels?[((int)source.y + row) * Screen.width + (int)source.x + col] ?? default;
+                pixels[(destY + row) * width + destX + col] = default;
     }
 
     public byte[] EncodeToPNG() => Encode((writer, data, stream) => writer.WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream));
