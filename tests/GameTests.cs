@@ -149,11 +149,11 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData("a[1]b[2]", 0, new[] { "1", "2" })]
-    [InlineData("a[1", 0, new string[0])]
-    public void SubstringsFindsEachSpan(string text, int start, string[] spans)
+    [InlineData("a[1]b[2]", new[] { "1", "2" })]
+    [InlineData("a[1", new string[0])]
+    public void SubstringsFindsEachSpan(string text, string[] spans)
     {
-        Assert.Equal(spans, new FacebookShare().Substrings(text, "[", "]", start));
+        Assert.Equal(spans, new FacebookShare().Substrings(text, "[", "]", 0));
     }
 
     static FacebookShare ShareToFacebook(string coins)
