@@ -91,7 +91,7 @@ public static class Scene
         photo.gameObject.AddComponent<RawImage>();
         photo.gameObject.SetActive(true);
         PhotoCamera camera = Script<PhotoCamera>("TakePhoto");
-        camera.gameObject.AddComponent<NextSibiling>().enabled = false;
+        camera.gameObject.AddComponent<NextSibling>().enabled = false;
         camera.loadMainImage = photo;
         camera.goUserFace = With<RawImage>("UserFace").gameObject;
         camera.transform.SetParent(steps);

@@ -91,8 +91,8 @@ public class PhotoCamera : MonoBehaviour
         if (!isDebug)
             webCameraTexture.Stop();
 
-        // The NextSibiling component must be on this object, or GetComponent returns null here.
-        GetComponent<NextSibiling>().enabled = true;
+        // The NextSibling component must be on this object, or GetComponent returns null here.
+        GetComponent<NextSibling>().enabled = true;
     }
 
 	void OnDisable()

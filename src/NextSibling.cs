@@ -4,7 +4,7 @@ using UnityEngine;
 /// Once enabled, moves on to the next step: activates the next sibling under the same parent and
 /// deactivates this object.
 /// </summary>
-public class NextSibiling : MonoBehaviour
+public class NextSibling : MonoBehaviour
 {
     void OnEnable()
     {
