@@ -53,11 +53,11 @@ public class FacebookShare : MonoBehaviour
 
         path = Path.Combine(Application.persistentDataPath, "moneyScreen.png");
 
-        // Loader.id is 0 until an image has been loaded. Only then are the loaded count and
+        // Loader.coins is 0 until an image has been loaded. Only then are the loaded count and
         // picture shown.
-        if (Loader.id > 0)
+        if (Loader.coins > 0)
         {
-            textCoins.text = Loader.id.ToString();
+            textCoins.text = Loader.coins.ToString();
             BackBack.GetComponent<RawImage>().texture = Loader.texture;
         }
         else

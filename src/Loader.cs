@@ -11,7 +11,7 @@ public class Loader : MonoBehaviour {
     public Text TextId;
 
 
-    public static int id;
+    public static int coins;
     public static Texture2D texture;
 
 
@@ -44,7 +44,7 @@ public class Loader : MonoBehaviour {
             texture = www.texture;
             // The count is stored in the image's last byte. One is added for this player's coin,
             // so a stored 5 becomes 6.
-            id = www.bytes[www.bytes.Length - 1] + 1;
+            coins = www.bytes[www.bytes.Length - 1] + 1;
             Debug.Log("All Clear");
         }
         Debug.Log("Exc");

@@ -9,7 +9,7 @@ public class GameTests
     public GameTests()
     {
         Application.LoadLevel(1);
-        Loader.id = 0;
+        Loader.coins = 0;
         Loader.texture = null;
         AndroidJavaObject.startedIntent = null;
         FB.Shared = default;
@@ -76,7 +76,7 @@ public class GameTests
         loader.Load();
         Engine.RunUntil(() => loader.Step2.activeSelf);
 
-        Assert.Equal(10, Loader.id);
+        Assert.Equal(10, Loader.coins);
         Assert.Equal(Screen.height - 100, Loader.texture.height);
         Assert.False(loader.Step1.activeSelf);
     }
@@ -104,7 +104,7 @@ public class GameTests
         Engine.RunUntil(() => loader.Step2.activeSelf);
 
         Assert.True(loader.Step2.activeSelf);
-        Assert.Equal(0, Loader.id);
+        Assert.Equal(0, Loader.coins);
         Assert.Null(Loader.texture);
     }
 
@@ -115,7 +115,7 @@ public class GameTests
         Assert.False(share.BackBack.activeSelf);
         Assert.Equal(" - ", share.textId.text);
 
-        Loader.id = 6;
+        Loader.coins = 6;
         Loader.texture = new Texture2D(4, 4);
         share = Scene.Share("2");
         Assert.Equal("6", share.textCoins.text);
