@@ -88,7 +88,7 @@ public class FacebookShare : MonoBehaviour
 
     void OnUploaded(string url)
     {
-        AppUsers.Instance.LoginFBAndRegisterUser(new AppUsers.Delegate(Succ), new AppUsers.Delegate(Fail));
+        AppUsers.Instance.LoginFBAndRegisterUser(Succ, Fail);
     }
 
     void Succ()
@@ -106,10 +106,8 @@ public class FacebookShare : MonoBehaviour
         var imageLinkUri = new Uri(imageUrl);
         var contentLinkUri = new Uri("https://play.google.com/store/apps/details?id=" + Application.bundleIdentifier);
 
-        FacebookDelegate<IShareResult> shareCallback = ShareCallback;
-
         // imageUrl must already be set by UploadImage, or new Uri fails.
-        FB.FeedShare(string.Empty, contentLinkUri, "We have already collected " + textCoins.text + " coins! Add your coin! ID: " + id, "Get app from Play Market: https://play.google.com/store/apps/details?id=" + Application.bundleIdentifier, "Bubble Rubble", imageLinkUri, string.Empty, shareCallback);
+        FB.FeedShare(string.Empty, contentLinkUri, "We have already collected " + textCoins.text + " coins! Add your coin! ID: " + id, "Get app from Play Market: https://play.google.com/store/apps/details?id=" + Application.bundleIdentifier, "Bubble Rubble", imageLinkUri, string.Empty, ShareCallback);
     }
     
 
@@ -230,8 +228,7 @@ public class FacebookShare : MonoBehaviour
         AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
         AndroidJavaObject fileObject = new AndroidJavaObject("java.io.File", imageFileName);
         AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("fromFile", fileObject);
-        bool fileExists = fileObject.Call<bool>("exists");
-        if (fileExists)
+        if (fileObject.Call<bool>("exists"))
         {
             // The image is attached only when the file exists. Otherwise only text is shared.
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
