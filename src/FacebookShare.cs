@@ -31,7 +31,7 @@ public class FacebookShare : MonoBehaviour
 
     public GameObject Uploading;
 
-    public Texture2D texturke;
+    public Texture2D screenshot;
 
     private bool isUploaded;
     private bool isUploading;
@@ -49,7 +49,7 @@ public class FacebookShare : MonoBehaviour
 
         FB.Init();
         ButtonFacebookShare.GetComponent<Button>().onClick.AddListener(FacebookShare_Click);
-        ButtonAndroidShare.GetComponent<Button>().onClick.AddListener(Andr);
+        ButtonAndroidShare.GetComponent<Button>().onClick.AddListener(AndroidShare_Click);
 
         path = Path.Combine(Application.persistentDataPath, "moneyScreen.png");
 
@@ -88,10 +88,10 @@ public class FacebookShare : MonoBehaviour
 
     void OnUploaded(string url)
     {
-        AppUsers.Instance.LoginFBAndRegisterUser(Succ, Fail);
+        AppUsers.Instance.LoginFBAndRegisterUser(Success, Fail);
     }
 
-    void Succ()
+    void Success()
     {
         ShareFacebook();
     }
@@ -116,7 +116,7 @@ public class FacebookShare : MonoBehaviour
         textId.text = result.PostId;
     }
 
-    void Andr()
+    void AndroidShare_Click()
     {
         if (isUploading)
             return;
@@ -149,7 +149,7 @@ public class FacebookShare : MonoBehaviour
             Texture2D screenshotTexture = new Texture2D(width, height - (int)Banner.rectTransform.rect.height, TextureFormat.RGB24, false);
             screenshotTexture.ReadPixels(new Rect(0, (int)Banner.rectTransform.rect.height, width, screenshotTexture.height), 0, 0);
             screenshotTexture.Apply();
-            texturke = screenshotTexture;
+            screenshot = screenshotTexture;
 
             LoadMainImage.bytesImage = screenshotTexture.EncodeToJPG();
             // The coin count must fit in one byte, so more than 255 is stored as 255. Loader reads
@@ -244,17 +244,17 @@ public class FacebookShare : MonoBehaviour
     /// "a[1]b[2]" with "[" and "]", it returns {"1","2"}. If nothing matches, it returns an empty
     /// array.
     /// </summary>
-    public string[] Substrings(string str, string left, string right, int startIndex, StringComparison comparsion = StringComparison.Ordinal)
+    public string[] Substrings(string str, string left, string right, int startIndex, StringComparison comparison = StringComparison.Ordinal)
     {
         int counter = startIndex;
         var res = new List<string>();
         while (true)
         {
-            var startPos = str.IndexOf(left, counter, comparsion);
+            var startPos = str.IndexOf(left, counter, comparison);
             if (startPos == -1)
                 break;
             var intervalStart = startPos + left.Length;
-            var endPos = str.IndexOf(right, intervalStart, comparsion);
+            var endPos = str.IndexOf(right, intervalStart, comparison);
             if (endPos == -1)
                 break;
             var length = endPos - intervalStart;
