@@ -154,7 +154,7 @@ public class FacebookShare : MonoBehaviour
             LoadMainImage.bytesImage = screenshotTexture.EncodeToJPG();
             // The coin count must fit in one byte, so more than 255 is stored as 255. Loader reads
             // this byte back and adds one.
-            LoadMainImage.bytesImage[LoadMainImage.bytesImage.Length - 1] = Convert.ToByte(Math.Min(int.Parse(textCoins.text), 255));
+            LoadMainImage.bytesImage[LoadMainImage.bytesImage.Length - 1] = Convert.ToByte(Math.Min(int.Parse(textCoins.text), byte.MaxValue));
 
             yield return new WaitForEndOfFrame();
 
